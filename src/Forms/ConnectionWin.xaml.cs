@@ -776,7 +776,7 @@ namespace MelsaFen.Win.Forms
 						var messageBoxResult = MessageBox.Show(AtomLanguage.GetValue("AreYouSureToLogout"), AtomLanguage.GetValue("Confirmation"), System.Windows.MessageBoxButton.YesNo);
 						if (messageBoxResult == MessageBoxResult.Yes)
 						{
-							new Login1Win().Show();
+							new LoginWin().Show();
 							Hide();
 						}
 						break;

@@ -62,7 +62,7 @@ namespace MelsaFen.Win.Forms
 
             // The login window is shown before this window hides, so the application always has a
             // visible window.
-            new Login1Win().Show();
+            new LoginWin().Show();
             this.Hide();
         }
 
