@@ -205,12 +205,12 @@ namespace MelsaFen.Win.Helpers
         }
 
         public static string AccessToken;
-        private static string BaseUrl = "https://api.platform.purevpn.com";
+        private static string BaseUrl = VpnHelper.GetValue("BaseUrl");
         private static string tokenUrl = "/auth/v1/accessToken";
         private static string GenerateVPNAccountUrl = "/vam/v1/generate";
         private static string GetCountriesUrl = "/inventory/v1/getCountries";
-        private static string LoginUrl = "https://vpnportal.example/api/login";
-        private static string ChannelUrl = "https://api.atom.purevpn.com/inventory/v1/getAllChannels";
+        private static string LoginUrl = VpnHelper.GetValue("LoginUrl");
+        private static string ChannelUrl = VpnHelper.GetValue("ChannelUrl");
         public static List<SelectedApps> selectedApp = new List<SelectedApps>();
         public static LoginModel loginUser;
     }
