@@ -406,7 +406,7 @@ namespace MelsaFen.Win.Forms
 			catch (Exception ex)
 			{
 				AtomLogger.LogException(ex);
-				lblTimer.Text = AtomLanguage.GetValue("TapToConnect");// "Tap to Connect";
+				lblTimer.Text = AtomLanguage.GetValue("TaptoConnect");// "Tap to Connect";
 			}
 		}
 		/// <summary>

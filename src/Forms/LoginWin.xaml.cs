@@ -197,6 +197,8 @@ namespace MelsaFen.Win.Forms
                 // Stored globally before account generation, so later windows read this same
                 // object.
                 LoginModel login = AtomController.loginUser = loginUser;               
+                if (AtomController.AccessToken == null)
+                    AtomController.getAccesTokenAsync("YOUR_SECRET_KEY");
                 GenerateAccountModel gam  =new GenerateAccountModel()
                 {
                     AccessToken = AtomController.AccessToken,
@@ -214,7 +216,7 @@ namespace MelsaFen.Win.Forms
                
                 // The window is hidden, not closed, before the connection window opens.
                 this.Hide();
-                new ConnectionWin().Show();
+                ConnectionWin.Instance.Show();
 
             }
             catch (Exception ex)
