@@ -98,7 +98,7 @@ namespace MelsaFen.Win.Helpers
         }
         public static RootObject GetChannels(string token)
         {
-            var proxy = new WebClient();
+            using var proxy = new WebClient();
             proxy.Headers["Content-type"] = "application/json";
             proxy.Headers["X-AccessToken"] = token;
             proxy.Encoding = System.Text.Encoding.UTF8;
@@ -107,7 +107,7 @@ namespace MelsaFen.Win.Helpers
         }
         public static string GetCountriesAPI(GenerateAccountModel obj)
         {
-            var proxy = new WebClient();
+            using var proxy = new WebClient();
             proxy.Headers["Content-type"] = "application/json";
             proxy.Headers["X-AccessToken"] = obj.AccessToken;
             proxy.Encoding = System.Text.Encoding.UTF8;
@@ -128,6 +128,7 @@ namespace MelsaFen.Win.Helpers
             }
             catch (Exception ex)
             {
+                AtomLogger.LogException(ex);
                 return null;
             }
         }
@@ -137,7 +138,7 @@ namespace MelsaFen.Win.Helpers
             {
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 string requestBody = serializer.Serialize(obj);
-                var proxy = new WebClient();
+                using var proxy = new WebClient();
                 proxy.Headers["Content-type"] = "application/json";
                 proxy.Headers["X-AccessToken"] = obj.AccessToken;
                 proxy.Encoding = System.Text.Encoding.UTF8;
@@ -146,6 +147,7 @@ namespace MelsaFen.Win.Helpers
             }
             catch (Exception ex)
             {
+                AtomLogger.LogException(ex);
                 return null;
             }
         }
@@ -156,7 +158,7 @@ namespace MelsaFen.Win.Helpers
             {
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 string requestBody = serializer.Serialize(new { Key = key, Secret = "secret" });
-                var proxy = new WebClient();
+                using var proxy = new WebClient();
                 proxy.Headers["Content-type"] = "application/json";
                 proxy.Encoding = System.Text.Encoding.UTF8;
                 var response = proxy.UploadString(BaseUrl + tokenUrl, requestBody);
@@ -166,6 +168,7 @@ namespace MelsaFen.Win.Helpers
             }
             catch (Exception ex)
             {
+                AtomLogger.LogException(ex);
                 return null;
             }
         }
