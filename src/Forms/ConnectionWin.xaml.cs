@@ -227,10 +227,11 @@ namespace MelsaFen.Win.Forms
 						}
 					}
 					AtomController.myCountriesList = myList;
-					// Indexing [0] throws on an empty list. The inner catch then logs it, and the
-					// location list and bottom info are left unset.
+					// Indexing [0] throws on an empty country list. The inner catch then logs it, and
+					// the location list and bottom info are left unset. Without channels no channel
+					// is selected.
 					AtomController.selectedMyCountry = AtomController.myCountriesList[0];
-					AtomController.selectedChannel = AtomController.channelsList[0];
+					AtomController.selectedChannel = AtomController.channelsList?.FirstOrDefault();
 					lstLocation.ItemsSource = AtomController.myCountriesList;
 
 					//bottom country info
@@ -351,7 +352,7 @@ namespace MelsaFen.Win.Forms
 						}
 						break;
 					case lastSelectedType.isChannel:
-						if (AtomController.IsChannelConnected || AtomController.IsChannelConnected)
+						if (AtomController.IsConnected || AtomController.IsChannelConnected)
 						{
 							AtomController.Logout();
 						}

@@ -231,10 +231,11 @@ namespace MelsaFen.Win.Forms
         {
             if (e.Key == Key.Return)
             {
-                // Marking the key handled stops Enter from reaching the box. This path calls login
-                // but never updateRememberData.
+                // Marking the key handled stops Enter from reaching the box. Like the button, this
+                // path writes the remember data after login returns.
                 e.Handled = true;
                 this.login();
+                updateRememberData();
             }
         }
 

@@ -157,7 +157,9 @@ namespace MelsaFen.Win.Forms
 
                     // The file's associated icon becomes the picture shown for the app in the
                     // list.
-                    newApp.BitmapImage = BitmapToImageSource(System.Drawing.Icon.ExtractAssociatedIcon(openFileDialog.FileName).ToBitmap());
+                    using (System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(openFileDialog.FileName))
+                    using (Bitmap bitmap = icon.ToBitmap())
+                        newApp.BitmapImage = BitmapToImageSource(bitmap);
                     imgTest.Source = newApp.BitmapImage;
 
                     // Unlike the default split-tunnelling window, this one does not skip a path
