@@ -193,6 +193,8 @@ namespace MelsaFen.Win.Helpers
             IsConnected = false;
             var imageBrush = new ImageBrush();
             imageBrush.ImageSource = new BitmapImage(new Uri("Assets\\Icons\\ic-tap-connect.png", UriKind.Relative));
+            imageBrush.Freeze();
+            CurrentWindow?.Dispatcher.BeginInvoke(new Action(() => CurrentWindow.btnConnect.Background = imageBrush));
         }
 
         private static void AtomManagerInstance_DialError(object sender, Atom.SDK.Core.DialErrorEventArgs e)
@@ -205,6 +207,8 @@ namespace MelsaFen.Win.Helpers
             IsConnected = true;
             var imageBrush = new ImageBrush();
             imageBrush.ImageSource = new BitmapImage(new Uri("Assets\\Icons\\ic-tap-connected.png", UriKind.Relative));
+            imageBrush.Freeze();
+            CurrentWindow?.Dispatcher.BeginInvoke(new Action(() => CurrentWindow.btnConnect.Background = imageBrush));
         }
 
         public static string AccessToken;
