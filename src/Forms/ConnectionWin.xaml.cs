@@ -18,18 +18,18 @@ using System.Windows.Automation.Provider;
 using System.IO;
 using Microsoft.Win32;
 using System.Drawing;
-using TastyForms = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 namespace MelsaFen.Win.Forms
 {
 	public partial class ConnectionWin : Window
 	{
-		TastyForms.Timer _timer;
+		WinForms.Timer _timer;
 		/// <summary>
 		/// Static start time of the current connection, read by t_Tick to show elapsed time.
 		/// </summary>
 		private static DateTime start;
-		TastyForms.NotifyIcon m_notifyIcon = null;
+		WinForms.NotifyIcon m_notifyIcon = null;
 		private static bool lastConnectionState = false;
 		static ConnectionWin instance = null;
 		private DispatcherTimer t = new DispatcherTimer();
@@ -57,7 +57,7 @@ namespace MelsaFen.Win.Forms
 		{
 			InitializeComponent();
 
-			m_notifyIcon = new TastyForms.NotifyIcon();
+			m_notifyIcon = new WinForms.NotifyIcon();
 			m_notifyIcon.BalloonTipText = AtomLanguage.GetValue("TheMelsaFenHasBeenMinimisedClickTheTrayIconToShow.");
 			m_notifyIcon.BalloonTipTitle = "TorviRa VPN";
 			m_notifyIcon.Text = "TorviRa VPN";
@@ -145,7 +145,7 @@ namespace MelsaFen.Win.Forms
 			{
 				Microsoft.Win32.SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEvents_DisplaySettingsChanged);
 
-				_timer = new TastyForms.Timer();
+				_timer = new WinForms.Timer();
 				_timer.Interval = (1000 * 2);
 				_timer.Tick += new EventHandler(connectStatusUpdate_Timer);
 				_timer.Start();
