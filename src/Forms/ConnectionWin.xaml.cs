@@ -751,7 +751,7 @@ namespace MelsaFen.Win.Forms
 				{
 					case 0:
 						hidePop();
-						new SplitTunneling1().Show();
+						new SplitTunnelingDefault().Show();
 						Hide();
 						break;
 					case 1:

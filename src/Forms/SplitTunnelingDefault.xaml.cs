@@ -12,14 +12,14 @@ using System.Windows.Media;
 namespace MelsaFen.Win.Forms
 {
     /// <summary>
-    /// Interaction logic for SplitTunneling.xaml
+    /// Interaction logic for SplitTunnelingDefault.xaml
     /// </summary>
-    public partial class SplitTunneling1 : Window
+    public partial class SplitTunnelingDefault : Window
     {
         #region Data Members
         ObservableCollection<SelectedApps> myFilesList = new ObservableCollection<SelectedApps>();
         #endregion
-        public SplitTunneling1()
+        public SplitTunnelingDefault()
         {
             InitializeComponent();
             VpnHelper.SetScreenStartPosition(this);

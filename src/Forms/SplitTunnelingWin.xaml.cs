@@ -11,7 +11,7 @@ using Microsoft.Win32;
 namespace MelsaFen.Win.Forms
 {
     /// <summary>
-    /// Interaction logic for SplitTunneling.xaml
+    /// Interaction logic for SplitTunnelingWin.xaml
     /// </summary>
     public partial class SplitTunnelingWin : Window
     {
