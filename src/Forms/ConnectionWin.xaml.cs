@@ -164,7 +164,7 @@ namespace MelsaFen.Win.Forms
 
 				// Without a token the channel list is not fetched, and channelsList keeps whatever
 				// value it already had.
-				var token = AtomController.getAccesTokenAsync("YOUR_SECRET_KEY");
+				var token = AtomController.GetAccessToken("YOUR_SECRET_KEY");
 				if (token != null)
 				{
 					AtomController.AccessToken = token.body.accessToken;
@@ -303,7 +303,7 @@ namespace MelsaFen.Win.Forms
 							}
 							if (AtomController.AccessToken == null)
 							{
-								var token = AtomController.getAccesTokenAsync("YOUR_SECRET_KEY");
+								var token = AtomController.GetAccessToken("YOUR_SECRET_KEY");
 								AtomController.AccessToken = token.body.accessToken;
 							}
 							var u = AtomController.loginUser;
@@ -369,7 +369,7 @@ namespace MelsaFen.Win.Forms
 							}
 							if (AtomController.AccessToken == null)
 							{
-								var token = AtomController.getAccesTokenAsync("YOUR_SECRET_KEY");
+								var token = AtomController.GetAccessToken("YOUR_SECRET_KEY");
 								AtomController.AccessToken = token.body.accessToken;
 							}
 
@@ -414,7 +414,7 @@ namespace MelsaFen.Win.Forms
 		/// Registers each selected application's full exe path with the SDK. Failures are logged
 		/// and do not affect the connection.
 		/// </summary>
-		static void addSplipTunnelingDetails()
+		static void addSplitTunnelingDetails()
         {
 			try
 			{
@@ -840,7 +840,7 @@ namespace MelsaFen.Win.Forms
 				// Split tunnelling apps are registered only after the connection is up.
 				if (AtomController.isSplitTunnelingOn)
 				{
-					addSplipTunnelingDetails();
+					addSplitTunnelingDetails();
 				}
 			}
 			catch (Exception ex)

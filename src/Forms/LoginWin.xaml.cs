@@ -198,7 +198,7 @@ namespace MelsaFen.Win.Forms
                 // object.
                 LoginModel login = AtomController.loginUser = loginUser;               
                 if (AtomController.AccessToken == null)
-                    AtomController.getAccesTokenAsync("YOUR_SECRET_KEY");
+                    AtomController.GetAccessToken("YOUR_SECRET_KEY");
                 GenerateAccountModel gam  =new GenerateAccountModel()
                 {
                     AccessToken = AtomController.AccessToken,

@@ -56,7 +56,7 @@ namespace MelsaFen.Win.Forms
             // The language dialog runs only while "IsFirstTime" is "1", and before the licence
             // check and login window.
             if (VpnHelper.GetValue("IsFirstTime") == "1")
-                isFirstTimeRunAndLangaugeSelection();
+                isFirstTimeRunAndLanguageSelection();
 
             securityCheck();
 
@@ -66,7 +66,7 @@ namespace MelsaFen.Win.Forms
             this.Hide();
         }
 
-        void isFirstTimeRunAndLangaugeSelection()
+        void isFirstTimeRunAndLanguageSelection()
         {
             try
             {

@@ -100,11 +100,11 @@ namespace MelsaFen.Win.Forms
             VpnHelper.Back(this);
         }
 
-        private void ChkFirebox_Checked(object sender, RoutedEventArgs e)
+        private void ChkFirefox_Checked(object sender, RoutedEventArgs e)
         {
         }
 
-        private void ChkFirebox_Unchecked(object sender, RoutedEventArgs e)
+        private void ChkFirefox_Unchecked(object sender, RoutedEventArgs e)
         {
         }
 

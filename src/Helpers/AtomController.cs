@@ -151,7 +151,7 @@ namespace MelsaFen.Win.Helpers
                 return null;
             }
         }
-        public static RootObject getAccesTokenAsync(String key = "YOUR_ATOM_SECRET_KEY")
+        public static RootObject GetAccessToken(String key = "YOUR_ATOM_SECRET_KEY")
         {
 
             try
@@ -172,7 +172,7 @@ namespace MelsaFen.Win.Helpers
                 return null;
             }
         }
-        public static void ConfitureSystem(string key,string userName,string password)
+        public static void ConfigureSystem(string key,string userName,string password)
         {
             Instance.AtomManagerInstance = AtomManager.Initialize(key);
             Instance.AtomManagerInstance.UUID = "102";
