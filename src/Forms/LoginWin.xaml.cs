@@ -196,15 +196,15 @@ namespace MelsaFen.Win.Forms
                 }
                 // Stored globally before account generation, so later windows read this same
                 // object.
-                LoginModel login = AtomController.loginUser = loginUser;               
+                AtomController.loginUser = loginUser;
                 if (AtomController.AccessToken == null)
                     AtomController.GetAccessToken("YOUR_SECRET_KEY");
                 GenerateAccountModel gam  =new GenerateAccountModel()
                 {
                     AccessToken = AtomController.AccessToken,
-                    uuid = login.uu_id,
-                    vpnUsername = login.username,
-                    vpnPassword = login.password
+                    uuid = loginUser.uu_id,
+                    vpnUsername = loginUser.username,
+                    vpnPassword = loginUser.password
                 };
                 RootObject getVPNAccountInfoResult =AtomController.GenerateVPNAccount(gam);
                 // Replaces the login's username and password with the generated VPN account

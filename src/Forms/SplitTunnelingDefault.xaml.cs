@@ -73,7 +73,6 @@ namespace MelsaFen.Win.Forms
 
         private void ToggleButton_Unchecked(object sender, RoutedEventArgs e)
         {
-            var count = AtomController.selectedApp.Count;
             AtomController.isSplitTunnelingOn = false;
             spSplitTunnelOff.Visibility = Visibility.Visible;
             spSplitTunnelOn.Visibility = Visibility.Collapsed;
@@ -115,11 +114,10 @@ namespace MelsaFen.Win.Forms
                 // These lines also run when the dialog is cancelled, which only rebinds the list
                 // and copies it back unchanged.
                 lbFiles.ItemsSource = myFilesList;
-                var result = myFilesList;
                 AtomController.selectedApp = null;
                 // A new list is stored so the shared selection does not share one collection
                 // object with this window.
-                AtomController.selectedApp = new List<SelectedApps>(result);
+                AtomController.selectedApp = new List<SelectedApps>(myFilesList);
             }
             catch (Exception ex)
             {

@@ -111,8 +111,7 @@ namespace MelsaFen.Win.Helpers
             proxy.Headers["Content-type"] = "application/json";
             proxy.Headers["X-AccessToken"] = obj.AccessToken;
             proxy.Encoding = System.Text.Encoding.UTF8;
-            var response = proxy.DownloadString(BaseUrl + GetCountriesUrl);
-            return response;
+            return proxy.DownloadString(BaseUrl + GetCountriesUrl);
         }
         public static LoginModel Login(LoginModel obj)
         {
@@ -123,8 +122,7 @@ namespace MelsaFen.Win.Helpers
                 request.AddHeader("content-type", "multipart/form-data; boundary=----WebKitFormBoundary7MA4YWxkTrZu0gW");
                 request.AddParameter("multipart/form-data; boundary=----WebKitFormBoundary7MA4YWxkTrZu0gW", "------WebKitFormBoundary7MA4YWxkTrZu0gW\r\nContent-Disposition: form-data; name=\"username\"\r\n\r\n" + obj.username + "\r\n------WebKitFormBoundary7MA4YWxkTrZu0gW\r\nContent-Disposition: form-data; name=\"password\"\r\n\r\n" + obj.password + "\r\n------WebKitFormBoundary7MA4YWxkTrZu0gW--", RestSharp.ParameterType.RequestBody);
                 RestSharp.IRestResponse response = client.Execute(request);
-                obj =  JsonConvertor.Deserialize<LoginModel>(response.Content);
-                return obj;
+                return JsonConvertor.Deserialize<LoginModel>(response.Content);
             }
             catch (Exception ex)
             {
@@ -162,9 +160,9 @@ namespace MelsaFen.Win.Helpers
                 proxy.Headers["Content-type"] = "application/json";
                 proxy.Encoding = System.Text.Encoding.UTF8;
                 var response = proxy.UploadString(BaseUrl + tokenUrl, requestBody);
-                var json1 = JsonConvertor.Deserialize<RootObject>(response);
-                AccessToken = json1.body.accessToken;
-                return json1;
+                var reply = JsonConvertor.Deserialize<RootObject>(response);
+                AccessToken = reply.body.accessToken;
+                return reply;
             }
             catch (Exception ex)
             {

@@ -13,8 +13,7 @@ namespace MelsaFen.Win.Helpers
         public static T Deserialize<T>(string json)
         {
             var serializer = new JavaScriptSerializer();
-            T item = serializer.Deserialize<T>(json);
-            return item;
+            return serializer.Deserialize<T>(json);
         }
     }
 }
