@@ -26,13 +26,13 @@ namespace MelsaFen.Win.Forms
 	{
 		WinForms.Timer _timer;
 		/// <summary>
-		/// Static start time of the current connection, read by t_Tick to show elapsed time.
+		/// Static start time of the current connection, read by elapsedTimer_Tick to show elapsed time.
 		/// </summary>
 		private static DateTime start;
 		WinForms.NotifyIcon m_notifyIcon = null;
 		private static bool lastConnectionState = false;
 		static ConnectionWin instance = null;
-		private DispatcherTimer t = new DispatcherTimer();
+		private DispatcherTimer elapsedTimer = new DispatcherTimer();
 		static readonly object padlock = new object();
 		/// <summary>
 		/// Lazily creates the single shared window under a lock, so calls from several threads
@@ -382,21 +382,21 @@ namespace MelsaFen.Win.Forms
 							gifLoader.Visibility = System.Windows.Visibility.Visible;
 
 							// Matches the app's channel by name and copies it into the SDK's
-							// channel model, always marked active. If no name matches, c is null;
+							// channel model, always marked active. If no name matches, channel is null;
 							// the outer catch logs the error and puts back the tap-to-connect
 							// text.
-							Channel c = AtomController.channelsList.Find(o => o.name == AtomController.selectedChannel.name);
-							Atom.Core.Models.Channel c1 = new Atom.Core.Models.Channel()
+							Channel channel = AtomController.channelsList.Find(o => o.name == AtomController.selectedChannel.name);
+							Atom.Core.Models.Channel atomChannel = new Atom.Core.Models.Channel()
 							{
-								Id = c.id,
-								ChannelUrl = c.channel_url,
-								IconUrl = c.icon_url,
+								Id = channel.id,
+								ChannelUrl = channel.channel_url,
+								IconUrl = channel.icon_url,
 								IsActive = true,
-								Name = c.name,
-								Order = c.order
+								Name = channel.name,
+								Order = channel.order
 							};
 
-							VPNProperties properties = new VPNProperties(c1, AtomController.selectedProtocol);
+							VPNProperties properties = new VPNProperties(atomChannel, AtomController.selectedProtocol);
 
 							AtomController.Connect(properties);
 							AtomController.SetWindow(this);
@@ -455,8 +455,8 @@ namespace MelsaFen.Win.Forms
 					// A zero interval at Background priority makes the timer tick whenever the
 					// dispatcher is idle, so the elapsed time keeps refreshing. start is reset so
 					// the count begins at 00:00:00.
-					t = new DispatcherTimer(new TimeSpan(0, 0, 0), DispatcherPriority.Background, t_Tick, Dispatcher.CurrentDispatcher);
-					t.IsEnabled = true;
+					elapsedTimer = new DispatcherTimer(new TimeSpan(0, 0, 0), DispatcherPriority.Background, elapsedTimer_Tick, Dispatcher.CurrentDispatcher);
+					elapsedTimer.IsEnabled = true;
 					start = DateTime.Now;
 
 					lblConnectTo.Visibility = System.Windows.Visibility.Hidden;
@@ -474,7 +474,7 @@ namespace MelsaFen.Win.Forms
 					lblCountry.Visibility = System.Windows.Visibility.Hidden;
 					lblConnected.Visibility = System.Windows.Visibility.Hidden;
 					lblSecured.Text = AtomLanguage.GetValue("NOTSECURED");
-					t.IsEnabled = false;
+					elapsedTimer.IsEnabled = false;
 					lblTimer.Text = AtomLanguage.GetValue("TaptoConnect");
 
 					lblConnectTo.Visibility = System.Windows.Visibility.Visible;
@@ -526,8 +526,8 @@ namespace MelsaFen.Win.Forms
 			gifLoader.Visibility = System.Windows.Visibility.Collapsed;
 
 			lblTimer.Visibility = System.Windows.Visibility.Visible;
-			t.IsEnabled = false;
-			t.Stop();
+			elapsedTimer.IsEnabled = false;
+			elapsedTimer.Stop();
 		}
 		/// <summary>
 		/// Redraws the whole connection area from the flag that matches LastSelectedType. It
@@ -553,8 +553,8 @@ namespace MelsaFen.Win.Forms
 						lblCountry.Text = AtomController.selectedCountry.Name;
 						lblCountry.Visibility = System.Windows.Visibility.Visible;
 
-						t = new DispatcherTimer(new TimeSpan(0, 0, 0), DispatcherPriority.Background, t_Tick, Dispatcher.CurrentDispatcher);
-						t.IsEnabled = true;
+						elapsedTimer = new DispatcherTimer(new TimeSpan(0, 0, 0), DispatcherPriority.Background, elapsedTimer_Tick, Dispatcher.CurrentDispatcher);
+						elapsedTimer.IsEnabled = true;
 						start = DateTime.Now;
 
 						lblConnectTo.Visibility = System.Windows.Visibility.Hidden;
@@ -577,8 +577,8 @@ namespace MelsaFen.Win.Forms
 						gifLoader.Visibility = System.Windows.Visibility.Collapsed;
 
 						lblTimer.Visibility = System.Windows.Visibility.Visible;
-						t.IsEnabled = false;
-						t.Stop();
+						elapsedTimer.IsEnabled = false;
+						elapsedTimer.Stop();
 					}
 				}
 				else if (AtomController.LastSelectedType == lastSelectedType.isChannel)
@@ -597,8 +597,8 @@ namespace MelsaFen.Win.Forms
 						lblCountry.Text = AtomController.selectedChannel.name;
 						lblCountry.Visibility = System.Windows.Visibility.Visible;
 
-						t = new DispatcherTimer(new TimeSpan(0, 0, 0), DispatcherPriority.Background, t_Tick, Dispatcher.CurrentDispatcher);
-						t.IsEnabled = true;
+						elapsedTimer = new DispatcherTimer(new TimeSpan(0, 0, 0), DispatcherPriority.Background, elapsedTimer_Tick, Dispatcher.CurrentDispatcher);
+						elapsedTimer.IsEnabled = true;
 						start = DateTime.Now;
 
 						lblConnectTo.Visibility = System.Windows.Visibility.Hidden;
@@ -623,13 +623,13 @@ namespace MelsaFen.Win.Forms
 						lblCountry.Visibility = System.Windows.Visibility.Hidden;
 						lblConnected.Visibility = System.Windows.Visibility.Hidden;
 						lblSecured.Text = AtomLanguage.GetValue("NOTSECURED");
-						t.IsEnabled = false;
+						elapsedTimer.IsEnabled = false;
 						lblTimer.Text = AtomLanguage.GetValue("TaptoConnect");
 
 						lblConnectTo.Visibility = System.Windows.Visibility.Visible;
 						gifLoader.Visibility = System.Windows.Visibility.Collapsed;
 
-						t.Stop();
+						elapsedTimer.Stop();
 					}
 				}
 
@@ -699,7 +699,7 @@ namespace MelsaFen.Win.Forms
 			}
 		}
 		
-		void t_Tick(object sender, EventArgs e)
+		void elapsedTimer_Tick(object sender, EventArgs e)
 		{
 			// The fixed en-US culture keeps the output independent of the user's locale. hh is the
 			// TimeSpan hours component (00 to 23); for example 1 h 2 min 3 s shows as 01:02:03.
