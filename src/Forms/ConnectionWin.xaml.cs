@@ -1067,20 +1067,20 @@ namespace MelsaFen.Win.Forms
 					case lastSelectedType.isChannel:
 						// Invokes the button through its automation peer so its Click handler runs
 						// with the button as sender; ShowHide relies on the sender's name.
-						ButtonAutomationPeer peer =
+						ButtonAutomationPeer streamingPeer =
 						new ButtonAutomationPeer(btnStreaming);
-						IInvokeProvider invokeProv =
-						peer.GetPattern(PatternInterface.Invoke) as
+						IInvokeProvider streamingInvokeProv =
+						streamingPeer.GetPattern(PatternInterface.Invoke) as
 						IInvokeProvider;
-						invokeProv.Invoke();
+						streamingInvokeProv.Invoke();
 						break;
 					case lastSelectedType.isCountry:
-						ButtonAutomationPeer peer1 =
+						ButtonAutomationPeer locationsPeer =
 						new ButtonAutomationPeer(btnLocations);
-						IInvokeProvider invokeProv1 =
-						peer1.GetPattern(PatternInterface.Invoke) as
+						IInvokeProvider locationsInvokeProv =
+						locationsPeer.GetPattern(PatternInterface.Invoke) as
 						IInvokeProvider;
-						invokeProv1.Invoke();
+						locationsInvokeProv.Invoke();
 						break;
 				}
 

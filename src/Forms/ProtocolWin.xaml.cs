@@ -55,7 +55,7 @@ namespace MelsaFen.Win.Forms
             {
                 
                 RadioButton radioButton = sender as RadioButton;
-                updateCheckBox(radioButton);
+                selectProtocol(radioButton);
             }
             catch (Exception ex)
             {
@@ -63,7 +63,7 @@ namespace MelsaFen.Win.Forms
                 Helpers.AtomLogger.LogException(ex);
             }
         }
-        private void updateCheckBox(RadioButton rb) {
+        private void selectProtocol(RadioButton rb) {
             try
             {
                 // The protocol list is fetched lazily on the first selection and reused
@@ -138,7 +138,7 @@ namespace MelsaFen.Win.Forms
                 int selectedIndex = this.lstProtocol.SelectedIndex;
                 if (selectedIndex == -1) return;
                 // An unmatched index passes a fresh unnamed button, which matches no case in
-                // updateCheckBox.
+                // selectProtocol.
                 RadioButton rb = new RadioButton();
                 switch (selectedIndex)
                 {
@@ -153,7 +153,7 @@ namespace MelsaFen.Win.Forms
                         break;
                 }
 
-                updateCheckBox(rb);
+                selectProtocol(rb);
             }
             catch (Exception ex)
             {
