@@ -36,15 +36,15 @@ namespace MelsaFen.Win.Helpers
                 if (!File.Exists(path))
                     File.Create(path).Dispose();
 
-                using (StreamWriter stflWriter = File.AppendText(path))
+                using (StreamWriter writer = File.AppendText(path))
                 {
-                    stflWriter.WriteLine("---------------------------------*New Exception Start*--------------------------------------------");
-                    stflWriter.WriteLine(eol);
-                    stflWriter.WriteLine("{0} => {1}", DateTime.Now.ToString("dd MMM yyyy HH:mm:ss"), logString);
-                    stflWriter.WriteLine("-----------------------------------------*End*-------------------------------------------------");
-                    stflWriter.WriteLine(eol);
-                    stflWriter.Flush();
-                    stflWriter.Close();
+                    writer.WriteLine("---------------------------------*New Exception Start*--------------------------------------------");
+                    writer.WriteLine(eol);
+                    writer.WriteLine("{0} => {1}", DateTime.Now.ToString("dd MMM yyyy HH:mm:ss"), logString);
+                    writer.WriteLine("-----------------------------------------*End*-------------------------------------------------");
+                    writer.WriteLine(eol);
+                    writer.Flush();
+                    writer.Close();
                 }
             }
             catch (Exception ex2)
